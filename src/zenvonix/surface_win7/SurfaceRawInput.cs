@@ -34,8 +34,7 @@ namespace zenvonix
 
         public void setProcessFrameCallback(IntPtr cFunc)
         {
-            ProcessFrame callbackFunc = (ProcessFrame)Marshal.GetDelegateForFunctionPointer(cFunc, typeof(ProcessFrame));
-            cb = callbackFunc;
+            cb = Marshal.GetDelegateForFunctionPointer<ProcessFrame>(cFunc);
         }
         #endregion Public Interface
 
