@@ -107,7 +107,7 @@ namespace zenvonix
         static SurfaceRawInput singleton;
 
         private Byte[] inputImageData;
-        private Microsoft.Surface.Core.ImageMetrics inputImageMetrics;
+        private ImageMetrics inputImageMetrics;
 
         #endregion Datatypes
 
